@@ -1,0 +1,16 @@
+using Lorbemex.Provisioning;
+
+namespace Lorbemex.LorvaRex.Provisioning
+{
+    /// <summary>
+    /// Marker state with no data of its own, recognised only by its type.
+    /// </summary>
+    public class BackupSchedulatedState : State
+    {
+        public BackupSchedulatedState() 
+            : base()
+        {
+
+        }
+    }
+}
