@@ -1,6 +1,4 @@
 using Lorbemex.TS.ComConvertToReviso.Data;
-using DMTASYSLib;
-using DMTCTRLLib;
 using DMTRESOURCELIBLib;
 using System;
 using System.ComponentModel;
