@@ -1,0 +1,1 @@
+UPDATE ComponenteSwAbilitata SET Descrizione = @Descrizione, NumeroLicenze = @NumeroLicenze WHERE NomeCompSW = @NomeCompSW

@@ -1,0 +1,1 @@
+SELECT IDEsercizio FROM Esercizio WHERE IDAzienda = {0} ORDER BY DataInizio DESC

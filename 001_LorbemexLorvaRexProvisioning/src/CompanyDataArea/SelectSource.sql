@@ -1,0 +1,1 @@
+SELECT * FROM {0} WHERE IDModelloPDC = @IDModelloPDC

@@ -1,0 +1,1 @@
+UPDATE AttivitaAziendaPerPeriodoIva SET IDCodiceAttivita = @IDCodiceAttivita, TipoLiquidazioneIva = @TipoLiquidazioneIva WHERE IDAttivitaAzienda = @IDAttivitaAzienda

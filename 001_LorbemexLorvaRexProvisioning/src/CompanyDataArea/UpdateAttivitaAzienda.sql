@@ -1,0 +1,1 @@
+UPDATE AttivitaAzienda SET AttivitaAzienda = @AttivitaAzienda WHERE IDAzienda = @IDAzienda

@@ -1,0 +1,1 @@
+UPDATE Esercizio SET DataInizio = @DataInizio, DataFine = @DataFine, Esercizio = @Esercizio WHERE IDAzienda = @IDAzienda

@@ -1,0 +1,1 @@
+UPDATE Filiale SET Indirizzo = @Indirizzo, IDComune = @IDComune, CAP = @CAP WHERE IDFiliale = @IDFiliale

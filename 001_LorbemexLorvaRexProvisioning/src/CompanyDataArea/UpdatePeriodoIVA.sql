@@ -1,0 +1,1 @@
+UPDATE PeriodoIva SET PeriodoIva = @PeriodoIva, Anno = @Anno WHERE IDAzienda = @IDAzienda
