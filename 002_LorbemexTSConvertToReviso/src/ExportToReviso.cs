@@ -1081,10 +1081,8 @@ namespace Lorbemex.TS.ConvertToReviso
                             AddEntry(LogEntryEnum.Supplier, true, supplier.name, ESITO_OK, "");
 
                             SupplierType outSupplier = (SupplierType)JsonConvert.DeserializeObject(response.Content, typeof(SupplierType));
-                            // The supplier number is stored through AddCustomer, in the same map
-                            // the delivery locations and tender contracts read.
                             if (outSupplier != null && outSupplier.supplierNumber > 0)
-                                mapTable.AddCustomer(supplier.internalID, outSupplier.supplierNumber);
+                                mapTable.AddSupplier(supplier.internalID, outSupplier.supplierNumber);
                         }
                     }
                 }
@@ -2955,9 +2953,9 @@ namespace Lorbemex.TS.ConvertToReviso
                     }
                     else
                     {
-                        // The single-voucher form reports RestSharp's ErrorMessage, flattened to
-                        // one line.
-                        error = response.ErrorMessage;
+                        // The single-voucher form reports the response body, flattened to one
+                        // line.
+                        error = response.Content;
                         error = error.Replace(Environment.NewLine, " ");
                         return false;
                     }
