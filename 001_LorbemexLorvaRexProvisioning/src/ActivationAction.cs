@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Data;
 
 using Lorbemex.Provisioning;
-using Lorbemex.Provisioning.Adapters;
 
 namespace Lorbemex.LorvaRex.Provisioning
 {

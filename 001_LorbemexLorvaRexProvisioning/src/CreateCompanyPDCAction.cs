@@ -6,7 +6,6 @@ using Lorbemex.Provisioning;
 using System.Xml.Serialization;
 using System.Data;
 using System.Diagnostics;
-using Lorbemex.LorvaRex.Provisioning.Extensions;
 
 namespace Lorbemex.LorvaRex.Provisioning
 {

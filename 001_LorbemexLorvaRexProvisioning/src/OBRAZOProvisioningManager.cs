@@ -97,6 +97,18 @@ namespace Lorbemex.LorvaRex.Provisioning
         public tsidclnt.RESULT apiResult = tsidclnt.RESULT.TSID_OK;
 
         /// <summary>
+        /// Esito del wizard restituito all'host; ExecutedSuccessfully vale come
+        /// ProvisioningExecutionResult.WithoutErrors.
+        /// </summary>
+        public enum DMTExecutionResult
+        {
+            NotExecuted = 0,
+            ExecuteCanceled = 1000,
+            ExecutedSuccessfully = ProvisioningExecutionResult.WithoutErrors,
+            DelayActivation = 2001
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="OBRAZOProvisioningManager"/> class.
         /// </summary>
         public OBRAZOProvisioningManager()

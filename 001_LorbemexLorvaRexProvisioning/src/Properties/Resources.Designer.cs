@@ -779,5 +779,458 @@ namespace Lorbemex.LorvaRex.Provisioning.Properties {
                 return ResourceManager.GetString("WizardWelcomeTitleList3", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText1 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText10 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText10", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText11 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText11", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText12 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText12", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText2 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText3 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText4 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText4", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText5 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText5", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText6 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText6", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText7 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText7", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText8 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText8", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string dotNetNotFoundCDMessageText9 {
+            get {
+                return ResourceManager.GetString("dotNetNotFoundCDMessageText9", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardAuthorizationText1 {
+            get {
+                return ResourceManager.GetString("WizardAuthorizationText1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardAuthorizationText2 {
+            get {
+                return ResourceManager.GetString("WizardAuthorizationText2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardAuthorizationControl_Validating {
+            get {
+                return ResourceManager.GetString("WizardAuthorizationControl_Validating", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardAuthorizationControl_Validating1 {
+            get {
+                return ResourceManager.GetString("WizardAuthorizationControl_Validating1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText1 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText10 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText10", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText11 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText11", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText12 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText12", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText13 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText13", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText14 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText14", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText15 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText15", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText16 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText16", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText17 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText17", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText18 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText18", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText19 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText19", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText2 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText20 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText20", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText21 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText21", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText3 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText4 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText4", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText5 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText5", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText6 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText6", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText7 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText7", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText8 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText8", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string WizardGreetingsText9 {
+            get {
+                return ResourceManager.GetString("WizardGreetingsText9", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap IdealLogo_home {
+            get {
+                object obj = ResourceManager.GetObject("IdealLogo_home", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap help12 {
+            get {
+                object obj = ResourceManager.GetObject("help12", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap help12z {
+            get {
+                object obj = ResourceManager.GetObject("help12z", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap help16z {
+            get {
+                object obj = ResourceManager.GetObject("help16z", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap help24 {
+            get {
+                object obj = ResourceManager.GetObject("help24", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap help24z {
+            get {
+                object obj = ResourceManager.GetObject("help24z", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] ManifestoDMT {
+            get {
+                object obj = ResourceManager.GetObject("ManifestoDMT", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap stepInstallerIcon {
+            get {
+                object obj = ResourceManager.GetObject("stepInstallerIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap WelcomeInstallerDMTAfter {
+            get {
+                object obj = ResourceManager.GetObject("WelcomeInstallerDMTAfter", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap WelcomeInstallerNetAfter {
+            get {
+                object obj = ResourceManager.GetObject("WelcomeInstallerNetAfter", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap WelcomeInstallerSQLAfter {
+            get {
+                object obj = ResourceManager.GetObject("WelcomeInstallerSQLAfter", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap WelcomeInstallerWorkgroupAfter {
+            get {
+                object obj = ResourceManager.GetObject("WelcomeInstallerWorkgroupAfter", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
         {
             // Always moves on to the page registered as "databaseStartControl", whichever message
             // was shown.
-            IWizardPage nextPage = this.Wizard.Pages["databaseStartControl"];
+            WizardPage nextPage = this.Wizard.Pages["databaseStartControl"];
             this.Wizard.SetCurrentPage(nextPage);
         }
 

@@ -12,7 +12,6 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors.DXErrorProvider;
 
-using Lorbemex.DMT.TsInterfaceWrapper;
 using Lorbemex.Provisioning;
 
 #endregion

@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using Lorbemex.Provisioning;
+using DMTProvisioningManager = Lorbemex.LorvaRex.Provisioning.OBRAZOProvisioningManager;
 
 namespace Lorbemex.LorvaRex.Provisioning.Wizard
 {

@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
-using Lorbemex.LorvaRex.TSInterfaceWrapper.Core;
-using Lorbemex.LorvaRex.Provisioning.Intf;
-using Lorbemex.LorvaRex.Admin.Core;
+using DMTProvisioningManager = Lorbemex.LorvaRex.Provisioning.OBRAZOProvisioningManager;
 using Lorbemex.LorvaRex.Provisioning.Properties;
 
 namespace Lorbemex.LorvaRex.Provisioning.Wizard
