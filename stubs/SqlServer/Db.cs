@@ -48,6 +48,7 @@ namespace SqlServerStandIn
             if (msg.StartsWith("table ") && msg.EndsWith(" already exists")) return new SqlError(2714, "There is already an object named '" + Strip(msg.Substring(6, msg.Length - 21)) + "' in the database.");
             if (msg.StartsWith("view ") && msg.EndsWith(" already exists")) return new SqlError(2714, "There is already an object named '" + Strip(msg.Substring(5, msg.Length - 20)) + "' in the database.");
             if (msg.StartsWith("index ") && msg.EndsWith(" already exists")) return new SqlError(1913, "The operation failed because an index or statistics with name '" + Strip(msg.Substring(6, msg.Length - 21)) + "' already exists.");
+            if (msg.StartsWith("duplicate column name: ")) return new SqlError(2705, "Column names in each table must be unique. Column name '" + msg.Substring(23) + "' is specified more than once.");
             if (msg.Contains("syntax error")) return new SqlError(102, "Incorrect syntax: " + msg + ".", 15);
             if (msg.StartsWith("database is locked") || msg.StartsWith("database table is locked")) return new SqlError(1222, "Lock request time out period exceeded.");
             return new SqlError(50000, msg);
@@ -122,7 +123,6 @@ namespace SqlServerStandIn
                     if (raw.sqlite3_table_column_metadata(H, dbn, col.BaseTable, col.BaseColumn, out string dt, out string cs, out int nn, out int pk, out int ai) == 0)
                     {
                         col.Nullable = nn == 0 && pk == 0; col.Key = pk != 0; col.Identity = ai != 0; col.Updatable = true;
-                        if (dbn != "main" && dbn != "temp") col.BaseTable = col.BaseTable;
                     }
                 }
                 rs.Cols.Add(col);

@@ -28,7 +28,7 @@ namespace SqlServerStandIn
             return st.ToString();
         }
 
-        private sealed class ColDef { public string Name, Sql; public bool Identity, Pk; }
+        private sealed class ColDef { public string Name, Sql; public bool Identity, Pk; public List<string> TablePk; public string TableUnique; }
 
         private ColDef ColumnDef(List<Tok> t, int a, int b, string table, bool forAlter)
         {
@@ -77,8 +77,21 @@ namespace SqlServerStandIn
                     dflt = Tr(t, i + 1, e);
                     i = e;
                 }
-                else if (k.Is("PRIMARY")) { cd.Pk = true; i += 2; while (i < b && (t[i].Is("CLUSTERED") || t[i].Is("NONCLUSTERED") || t[i].Is("ASC") || t[i].Is("DESC"))) i++; }
-                else if (k.Is("UNIQUE")) { unique = true; i++; while (i < b && (t[i].Is("CLUSTERED") || t[i].Is("NONCLUSTERED"))) i++; }
+                else if (k.Is("PRIMARY") || k.Is("UNIQUE"))
+                {
+                    bool isPk = k.Is("PRIMARY");
+                    i += isPk ? 2 : 1;
+                    while (i < b && (t[i].Is("CLUSTERED") || t[i].Is("NONCLUSTERED") || t[i].Is("ASC") || t[i].Is("DESC"))) i++;
+                    if (i < b && t[i].IsOp("("))
+                    {
+                        // a table constraint written after the column without a comma
+                        int close = TokUtil.Match(t, i);
+                        var keyCols = TokUtil.SplitCommas(t, i + 1, close).Select(r => t[r.Item1].Text).ToList();
+                        if (isPk) cd.TablePk = keyCols; else cd.TableUnique = "UNIQUE (" + string.Join(", ", keyCols.Select(TokUtil.QId)) + ")";
+                        i = close + 1;
+                    }
+                    else if (isPk) cd.Pk = true; else unique = true;
+                }
                 else if (k.Is("REFERENCES"))
                 {
                     i += 2; while (i < b && t[i].IsOp(".")) i += 2;
@@ -246,7 +259,10 @@ namespace SqlServerStandIn
                     continue;
                 }
                 if (t[s].Is("FOREIGN") || t[s].Is("CHECK") || t[s].Is("INDEX")) continue;
-                cols.Add(ColumnDef(t, a, b, name, false));
+                var cdef = ColumnDef(t, a, b, name, false);
+                if (cdef.TablePk != null) pk = cdef.TablePk;
+                if (cdef.TableUnique != null) extra.Add(cdef.TableUnique);
+                cols.Add(cdef);
             }
             var ident = cols.FirstOrDefault(c => c.Identity);
             if (ident != null && !ident.Pk && (pk == null || (pk.Count == 1 && string.Equals(pk[0], ident.Name, StringComparison.OrdinalIgnoreCase))))

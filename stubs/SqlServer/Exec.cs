@@ -140,21 +140,20 @@ CREATE TABLE IF NOT EXISTS __tsql_rolemembers (role TEXT COLLATE NOCASE, member 
 
         private bool Condition(List<Tok> cond)
         {
-            object v = Scalar("SELECT CASE WHEN " + TrWithCatalogs(cond, 0, cond.Count, out string pre) + " THEN 1 ELSE 0 END", pre);
+            object v = Scalar("SELECT CASE WHEN " + TrWithCatalogs(cond, 0, cond.Count) + " THEN 1 ELSE 0 END");
             return v is long l && l != 0;
         }
 
-        /// <summary>Translates and records the catalogs it needs; returns their materialisation SQL in pre.</summary>
-        private string TrWithCatalogs(List<Tok> t, int a, int b, out string pre)
+        /// <summary>Translates and fills the catalog tables the expression reads.</summary>
+        private string TrWithCatalogs(List<Tok> t, int a, int b)
         {
             neededCatalogs.Clear();
             string sql = Tr(t, a, b);
-            pre = null;
             MaterializeCatalogs();
             return sql;
         }
 
-        public object Scalar(string sql, string pre = null)
+        public object Scalar(string sql)
         {
             EnsureTx();
             var rs = Conn.Query(sql, Bind);
@@ -230,7 +229,7 @@ CREATE TABLE IF NOT EXISTS __tsql_rolemembers (role TEXT COLLATE NOCASE, member 
                     }
                 case "PRINT":
                     {
-                        object v = Scalar("SELECT " + TrWithCatalogs(t, 1, t.Count, out _));
+                        object v = Scalar("SELECT " + TrWithCatalogs(t, 1, t.Count));
                         Out.Message(false, 0, 1, 0, Values.ToText(v) ?? "", "STANDIN", CurrentProc ?? "", 1);
                         return Flow.Next;
                     }
@@ -257,7 +256,7 @@ CREATE TABLE IF NOT EXISTS __tsql_rolemembers (role TEXT COLLATE NOCASE, member 
 
         public object Eval(List<Tok> t, (int, int) range)
         {
-            return Scalar("SELECT " + TrWithCatalogs(t, range.Item1, range.Item2, out _));
+            return Scalar("SELECT " + TrWithCatalogs(t, range.Item1, range.Item2));
         }
 
         private void UseDatabase(string db)
@@ -602,6 +601,9 @@ CREATE TABLE IF NOT EXISTS __tsql_rolemembers (role TEXT COLLATE NOCASE, member 
         public void WriteResult(ResultSet rs)
         {
             var cols = rs.Cols;
+            // a NOT NULL column read through an outer join can still carry NULLs
+            for (int k = 0; k < cols.Count; k++)
+                if (!cols[k].Nullable && rs.Rows.Any(r => r[k] == null)) cols[k].Nullable = true;
             Out.Byte(0x81);
             Out.UInt16(cols.Count);
             foreach (var c in cols)
