@@ -33,7 +33,7 @@ namespace Lorbemex.LorvaRex.Provisioning
         }
         public override State Execute(bool force)
         {
-            if (!force && LastExecutionState is ModelFileCopiedState)
+            if (!force && LastExecutionState is WebOrderFileCopiedState)
                 return LastExecutionState;
             AssemblyProductAttribute assemblyProductAttribute = (AssemblyProductAttribute)Attribute.GetCustomAttribute(GetType().Assembly, typeof(AssemblyProductAttribute));
             AssemblyCompanyAttribute assemblyCompanyAttribute = (AssemblyCompanyAttribute)Attribute.GetCustomAttribute(GetType().Assembly, typeof(AssemblyCompanyAttribute));

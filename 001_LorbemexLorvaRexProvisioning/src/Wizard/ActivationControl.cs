@@ -316,6 +316,7 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
                             break;
                         }
                     }
+                    if (licenseToSelect != null) break;
                 }
             }
 
@@ -416,7 +417,7 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
 				    {
 					    dataView.Sort = "NomeCompSW";
 					    int index = dataView.Find(VERSIONMODULE);
-					    DataRow row = this.moduleTable.Rows[index];
+					    DataRow row = dataView[index].Row;
 					    ltelease = Convert.ToString(row["Descrizione"]);						
 				    }
 
@@ -634,20 +635,20 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
                 {
                     dataView.Sort = "NomeCompSW";
                     int index = dataView.Find(CODKEYMODULE);
-                    DataRow row = this.moduleTable.Rows[index];
+                    DataRow row = dataView[index].Row;
                     row["NumeroLicenze"] = 1;
                     row["Descrizione"] = key;
                     index = dataView.Find(SERIALMODULE);
-                    row = this.moduleTable.Rows[index];
+                    row = dataView[index].Row;
                     row["NumeroLicenze"] = 1;
                     row["Descrizione"] = serialNumber;
                     index = dataView.Find(IDHWMODULE);
-                    row = this.moduleTable.Rows[index];
+                    row = dataView[index].Row;
                     row["NumeroLicenze"] = 1;
                     row["Descrizione"] = idHW;
                     // The version row keeps its existing Descrizione. Only its count is set.
                     index = dataView.Find(VERSIONMODULE);
-                    row = this.moduleTable.Rows[index];
+                    row = dataView[index].Row;
                     row["NumeroLicenze"] = 1;
                 }
         }

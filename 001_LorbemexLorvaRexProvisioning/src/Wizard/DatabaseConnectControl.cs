@@ -220,9 +220,9 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             comboBoxEditServerName.Properties.Items.Clear();
             foreach (DataRow row in rows)
             {
-                // Entries with no Version are always kept. Otherwise only the first character of
-                // the version string decides whether the server is listed.
-                if (row["Version"] == DBNull.Value || Convert.ToInt32(row["Version"].ToString()[0]) >= 10)
+                // Entries with no Version are always kept. Otherwise the major version, before the
+                // first dot, decides whether the server is listed.
+                if (row["Version"] == DBNull.Value || Convert.ToInt32(row["Version"].ToString().Split('.')[0]) >= 10)
                     comboBoxEditServerName.Properties.Items.Add(new WizardServerInfo(row["ServerName"] as string, row["InstanceName"] as string, row["IsClustered"] as string, row["Version"] as string));
             }
             this.dataSourceWorkCompleted = true;

@@ -816,7 +816,7 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             // 
             // serverSearchControl
             // 
-            serverSearchControl.BackgroundImage = Resources.SchedulingBackupPage;
+            serverSearchControl.BackgroundImage = Resources.ServerSearchPage;
             serverSearchControl.Dock = DockStyle.Fill;
             serverSearchControl.Location = new Point(0, 0);
             serverSearchControl.Name = "serverSearchControl";
