@@ -252,7 +252,7 @@ namespace Lorbemex.LorvaRex.Provisioning
                                     // Find returns -1 when no row has that name.
                                     if (rowFound >= 0)
                                     {
-                                        DataRow clientiRow = dataSet.Tables[0].Rows[rowFound];
+                                        DataRow clientiRow = dataView[rowFound].Row;
                                         clientiRow["Descrizione"] = dataRow["Descrizione"];
                                         clientiRow["NumeroLicenze"] = dataRow["NumeroLicenze"];
 

@@ -378,7 +378,7 @@ namespace Lorbemex.LorvaRex.Provisioning
             // year Y.
             command.Parameters.Add(CreateParameter("DataInizio", StartExercise, SqlDbType.DateTime, 16));
             command.Parameters.Add(CreateParameter("DataFine", EndExercise, SqlDbType.DateTime, 16));
-            command.Parameters.Add(CreateParameter("Esercizio ", "Esercizio " + StartExercise.Year.ToString(), SqlDbType.VarChar, 40));
+            command.Parameters.Add(CreateParameter("Esercizio", "Esercizio " + StartExercise.Year.ToString(), SqlDbType.VarChar, 40));
             command.Parameters.Add(CreateParameter("IDAzienda", idAzienda, SqlDbType.Int, 4));
         }
 
