@@ -157,10 +157,10 @@ namespace Lorbemex.LorvaRex.Provisioning
                     odbcConnectionStringBuilder.Driver = "SQL Server";
                     odbcConnectionStringBuilder["SERVER"] = Server;
                     odbcConnectionStringBuilder["DATABASE"] = Database;
-                    OleDbConnectionStringBuilder oleDbConnectionStringBuilder = new OleDbConnectionStringBuilder();
-                    oleDbConnectionStringBuilder.Provider = "SQLOLEDB.1";
+                    System.Data.Common.DbConnectionStringBuilder oleDbConnectionStringBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                    oleDbConnectionStringBuilder["Provider"] = "SQLOLEDB.1";
                     oleDbConnectionStringBuilder["Initial Catalog"] = Database;
-                    oleDbConnectionStringBuilder.DataSource = Server;
+                    oleDbConnectionStringBuilder["Data Source"] = Server;
                     // Without TrustedConnection no credentials are added, so neither stored string
                     // holds a user name or password.
                     if (TrustedConnection)

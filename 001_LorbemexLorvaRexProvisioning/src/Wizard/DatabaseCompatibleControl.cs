@@ -142,13 +142,13 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             RegistryKey productRegistryKey = Registry.CurrentUser.OpenSubKey(subKeyPath, true);
             if (productRegistryKey != null)
             {
-                OleDbConnectionStringBuilder oleDbConnectionStringBuilder = new OleDbConnectionStringBuilder();
+                System.Data.Common.DbConnectionStringBuilder oleDbConnectionStringBuilder = new System.Data.Common.DbConnectionStringBuilder();
                 // The stored string is in OLE DB form, so only server and catalog are taken from
                 // it and rebuilt as a SqlClient connection string.
                 oleDbConnectionStringBuilder.ConnectionString = productRegistryKey.GetValue("ConnectionString").ToString();
 
                 SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder();
-                sqlConnectionStringBuilder.DataSource = oleDbConnectionStringBuilder.DataSource;
+                sqlConnectionStringBuilder.DataSource = Convert.ToString(oleDbConnectionStringBuilder["Data Source"]);
                 sqlConnectionStringBuilder.InitialCatalog = Convert.ToString(oleDbConnectionStringBuilder["Initial Catalog"]);
 
                 // "0" selects SQL login; any other value uses Windows integrated security.

@@ -126,8 +126,8 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             }
             else
             {
-                var oleConnBuilder = new OleDbConnectionStringBuilder(connectionString);
-                this.Wizard.SetDataBaseConnectServer(oleConnBuilder.DataSource);
+                var oleConnBuilder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+                this.Wizard.SetDataBaseConnectServer(Convert.ToString(oleConnBuilder["Data Source"]));
                 this.Wizard.SetTrustedConnectServer(trustedConnection);
                 if (!trustedConnection)
                     this.Wizard.SetUserNameConnectServer(lastUser);

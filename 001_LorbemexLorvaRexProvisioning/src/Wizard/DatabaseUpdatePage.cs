@@ -110,8 +110,8 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             {
                 // The OLE DB builder parses the stored string and DataSource gives its server
                 // part.
-                var sbsql = new System.Data.OleDb.OleDbConnectionStringBuilder(data);
-                Wizard.SetDataBaseUpdateServer(sbsql.DataSource);
+                var sbsql = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = data };
+                Wizard.SetDataBaseUpdateServer(Convert.ToString(sbsql["Data Source"]));
             }
         }
 
