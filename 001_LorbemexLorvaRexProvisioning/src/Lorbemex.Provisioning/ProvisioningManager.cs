@@ -50,7 +50,7 @@ namespace Lorbemex.Provisioning
         /// Esegue, in ordine di Position, le aree con MustExecute e tutte le loro azioni,
         /// conservando in ogni azione lo stato restituito.
         /// </summary>
-        /// <param name="force">passato ad ogni azione</param>
+        /// <param name="force">passato ad ogni azione con MustExecute</param>
         /// <returns>false se una azione di un'area con GlobalFault termina in ErrorState; in tal
         /// caso l'esecuzione si ferma a quell'azione</returns>
         public bool Execute(bool force)
@@ -62,7 +62,10 @@ namespace Lorbemex.Provisioning
 
                 foreach (ProvisioningAction action in area.Actions.OrderBy(a => a.Position).ToList())
                 {
-                    State state = action.Execute(force);
+                    // force riesegue solo le azioni scelte: un'azione esclusa (MustExecute false)
+                    // riceve false, così UpdateDatabaseAction non aggiorna un database che il
+                    // percorso di creazione o di connessione non gli ha indicato.
+                    State state = action.Execute(force && action.MustExecute);
                     action.LastExecutionState = state;
 
                     ErrorState error = state as ErrorState;
