@@ -23,7 +23,7 @@ export LORBEMEX_MAIL_DIR="$run/mail"
 
 xunit=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe | head -1)
 set +e
-xvfb-run -a mono "$xunit" tests/Lorbemex.Tests/bin/Debug/net48/Lorbemex.Tests.dll -noshadow -xml "$run/results.xml"
+xvfb-run -a mono "$xunit" tests/Lorbemex.Tests/bin/Debug/net48/Lorbemex.Tests.dll -noshadow -parallel none -xml "$run/results.xml"
 rc=$?
 set -e
 python3 - "$run/results.xml" <<'PY'
