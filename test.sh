@@ -16,10 +16,12 @@ start() { # name port command...
   echo "$name did not start:"; cat "$run/$name.log"; exit 1
 }
 [ -f stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll ] && start sqlserver 1433 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 1433 "$run/sqldata" Sa-Passw0rd
-[ -f stubs/Reviso/bin/Debug/net10.0/Reviso.dll ] && start reviso 18181 dotnet stubs/Reviso/bin/Debug/net10.0/Reviso.dll 18181 "$run/reviso"
+[ -f stubs/Reviso/bin/Debug/net10.0/Reviso.dll ] && start reviso 18181 dotnet stubs/Reviso/bin/Debug/net10.0/Reviso.dll 18181
 [ -f stubs/Smtp/bin/Debug/net10.0/Smtp.dll ] && start smtp 587 dotnet stubs/Smtp/bin/Debug/net10.0/Smtp.dll 587 "$run/mail"
 [ -f stubs/ContractServer/bin/Debug/net10.0/ContractServer.dll ] && start contract 18183 dotnet stubs/ContractServer/bin/Debug/net10.0/ContractServer.dll 18183
 export LORBEMEX_MAIL_DIR="$run/mail"
+# The registry Mono keeps in files: a fresh one for each run.
+export MONO_REGISTRY_PATH="$run/registry"
 
 xunit=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe | head -1)
 set +e

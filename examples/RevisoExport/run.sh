@@ -20,13 +20,13 @@ run="$(mktemp -d)"
 pids=()
 stop() { for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done; }
 trap stop EXIT
-start() { # name port folder
+start() { # name port [folder]
   (echo >/dev/tcp/127.0.0.1/"$2") 2>/dev/null && return 0
-  dotnet "$root/stubs/$1/bin/Debug/net10.0/$1.dll" "$2" "$3" >"$run/$1.log" 2>&1 & pids+=($!)
+  dotnet "$root/stubs/$1/bin/Debug/net10.0/$1.dll" "${@:2}" >"$run/$1.log" 2>&1 & pids+=($!)
   for _ in $(seq 100); do (echo >/dev/tcp/127.0.0.1/"$2") 2>/dev/null && return 0; sleep 0.2; done
   echo "$1 did not start:"; cat "$run/$1.log"; exit 1
 }
-start Reviso 18181 "$run/reviso"
+start Reviso 18181
 if [[ " $* " == *" mail "* ]]; then
   # SendRevisoContract sends to smtp.sendgrid.net:587; the stand-in answers for it on loopback.
   grep -q "smtp.sendgrid.net" /etc/hosts || echo "127.0.0.1 smtp.sendgrid.net" >> /etc/hosts

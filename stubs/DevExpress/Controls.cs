@@ -1,20 +1,18 @@
 // Stands in for DevExpress.XtraEditors.Controls: editor buttons, item classes and collections,
 // and the InvalidValue / OpenLink event types.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, Ok, Ellipsis, Combo, Delete, Plus, Minus, Redo, Undo, Search, Clear, Separator, DropDown }
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum ButtonPredefines { Combo }
+    public enum BorderStyles { Default, NoBorder }
 
+    /// <summary>A button of a button editor; the stand-in draws every editor with its own drop button.</summary>
     public class EditorButton
     {
-        public EditorButton() : this(ButtonPredefines.Combo) { }
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public ButtonPredefines Kind { get; set; }
+        public EditorButton() { }
+        public EditorButton(ButtonPredefines kind) { }
     }
 
     /// <summary>Base of the item collections: every change is reported to the owning editor.</summary>
@@ -31,8 +29,6 @@ namespace DevExpress.XtraEditors.Controls
 
         protected void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); OnChanged(); }
-        protected override void SetItem(int index, T item) { base.SetItem(index, item); OnChanged(); }
-        protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
         protected override void ClearItems() { base.ClearItems(); OnChanged(); }
     }
 
@@ -57,11 +53,6 @@ namespace DevExpress.XtraEditors.Controls
         public override string ToString() { return Description ?? ""; }
     }
 
-    public class ImageComboBoxItemCollection : ComboBoxItemCollection
-    {
-        public void AddRange(ImageComboBoxItem[] items) { AddRange((object[])items); }
-    }
-
     public class RadioGroupItem
     {
         public RadioGroupItem(object value, string description)
@@ -76,16 +67,10 @@ namespace DevExpress.XtraEditors.Controls
 
     public class RadioGroupItemCollection : NotifyingCollection<RadioGroupItem> { }
 
+    /// <summary>A column of the lookup popup; the stand-in's list shows only DisplayMember.</summary>
     public class LookUpColumnInfo
     {
-        public LookUpColumnInfo(string fieldName, string caption)
-        {
-            FieldName = fieldName;
-            Caption = caption;
-        }
-
-        public string FieldName { get; set; }
-        public string Caption { get; set; }
+        public LookUpColumnInfo(string fieldName, string caption) { }
     }
 
     public class LookUpColumnInfoCollection : NotifyingCollection<LookUpColumnInfo> { }
@@ -94,14 +79,9 @@ namespace DevExpress.XtraEditors.Controls
 
     public class InvalidValueExceptionEventArgs : EventArgs
     {
-        public InvalidValueExceptionEventArgs(string errorText, object value)
-        {
-            ErrorText = errorText;
-            Value = value;
-        }
+        public InvalidValueExceptionEventArgs(string errorText) { ErrorText = errorText; }
 
         public string ErrorText { get; set; }
-        public object Value { get; private set; }
     }
 
     public delegate void OpenLinkEventHandler(object sender, OpenLinkEventArgs e);
@@ -110,6 +90,5 @@ namespace DevExpress.XtraEditors.Controls
     {
         public OpenLinkEventArgs(object editValue) { EditValue = editValue; }
         public object EditValue { get; set; }
-        public bool Handled { get; set; }
     }
 }

@@ -43,13 +43,13 @@ namespace DevExpress.XtraEditors
         /// Called after the control's own Validating handlers: raises Properties.Validating; a
         /// cancelled validation raises InvalidValue and shows its ErrorText beside the editor.
         /// </summary>
-        internal void Validate(CancelEventArgs e, object value)
+        internal void Validate(CancelEventArgs e)
         {
             if (!e.Cancel)
                 item.RaiseValidating(e);
             if (e.Cancel)
             {
-                InvalidValueExceptionEventArgs args = new InvalidValueExceptionEventArgs(Texts.Get(StringId.InvalidValueText), value);
+                InvalidValueExceptionEventArgs args = new InvalidValueExceptionEventArgs(Texts.Get(StringId.InvalidValueText));
                 InvalidValue?.Invoke(owner, args);
                 if (errors == null)
                     errors = new DXErrorProvider.DXErrorProvider();
@@ -146,8 +146,6 @@ namespace DevExpress.XtraEditors
             char c = e.KeyChar;
             if (CharacterCasing == CharacterCasing.Upper)
                 c = char.ToUpper(c);
-            else if (CharacterCasing == CharacterCasing.Lower)
-                c = char.ToLower(c);
             string candidate = base.Text.Remove(SelectionStart, SelectionLength).Insert(SelectionStart, c.ToString());
             if (!properties.Mask.AcceptsPrefix(candidate))
                 e.Handled = true;
@@ -168,7 +166,7 @@ namespace DevExpress.XtraEditors
         protected override void OnValidating(CancelEventArgs e)
         {
             base.OnValidating(e);
-            support.Validate(e, editValue);
+            support.Validate(e);
         }
 
         /// <summary>The editor menu; its texts are read from the active localizer each time it opens.</summary>
@@ -193,7 +191,7 @@ namespace DevExpress.XtraEditors
             return menu;
         }
 
-        internal static void AddItem(ContextMenuStrip menu, StringId id, bool enabled, Action action)
+        private static void AddItem(ContextMenuStrip menu, StringId id, bool enabled, Action action)
         {
             ToolStripMenuItem item = new ToolStripMenuItem(Texts.Get(id));
             item.Enabled = enabled;
@@ -421,7 +419,7 @@ namespace DevExpress.XtraEditors
         protected override void OnValidating(CancelEventArgs e)
         {
             base.OnValidating(e);
-            support.Validate(e, editValue);
+            support.Validate(e);
         }
     }
 
@@ -541,14 +539,13 @@ namespace DevExpress.XtraEditors
     public class SpinEdit : NumericUpDown, BaseEdit
     {
         private readonly RepositoryItemSpinEdit properties;
-        private readonly EditorSupport support;
 
         public SpinEdit()
         {
             Minimum = decimal.MinValue;
             Maximum = decimal.MaxValue;
             properties = new RepositoryItemSpinEdit();
-            support = new EditorSupport(this, properties, ApplyProperties);
+            new EditorSupport(this, properties, ApplyProperties);
         }
 
         public RepositoryItemSpinEdit Properties { get { return properties; } }
@@ -557,12 +554,6 @@ namespace DevExpress.XtraEditors
         {
             get { return Value; }
             set { Value = Math.Min(Maximum, Math.Max(Minimum, value == null ? 0m : Convert.ToDecimal(value))); }
-        }
-
-        public event EventHandler EditValueChanged
-        {
-            add { properties.EditValueChanged += value; }
-            remove { properties.EditValueChanged -= value; }
         }
 
         /// <summary>MinValue = MaxValue = 0 means no limits, as in DevExpress; an "N" mask gives the shown decimals.</summary>
@@ -586,41 +577,21 @@ namespace DevExpress.XtraEditors
             ReadOnly = properties.ReadOnly;
             properties.Appearance.ApplyTo(this);
         }
-
-        protected override void OnValueChanged(EventArgs e)
-        {
-            base.OnValueChanged(e);
-            if (properties != null)
-                properties.RaiseEditValueChanged();
-        }
-
-        protected override void OnValidating(CancelEventArgs e)
-        {
-            base.OnValidating(e);
-            support.Validate(e, Value);
-        }
     }
 
-    public class CheckEdit : CheckBox, BaseEdit
+    public class CheckEdit : CheckBox
     {
         private readonly RepositoryItemCheckEdit properties;
-        private readonly EditorSupport support;
 
         public CheckEdit()
         {
             properties = new RepositoryItemCheckEdit();
-            support = new EditorSupport(this, properties, ApplyProperties);
+            new EditorSupport(this, properties, ApplyProperties);
             BackColor = Color.Transparent;
             Text = properties.Caption;
         }
 
         public RepositoryItemCheckEdit Properties { get { return properties; } }
-
-        public object EditValue
-        {
-            get { return Checked; }
-            set { Checked = value is bool && (bool)value; }
-        }
 
         public event EventHandler EditValueChanged
         {
@@ -641,19 +612,12 @@ namespace DevExpress.XtraEditors
             if (properties != null)
                 properties.RaiseEditValueChanged();
         }
-
-        protected override void OnValidating(CancelEventArgs e)
-        {
-            base.OnValidating(e);
-            support.Validate(e, Checked);
-        }
     }
 
     /// <summary>Radio buttons laid out in Properties.Columns columns; EditValue is the chosen item's Value (null when none).</summary>
     public class RadioGroup : Panel, BaseEdit
     {
         private readonly RepositoryItemRadioGroup properties;
-        private readonly EditorSupport support;
         private readonly List<RadioButton> buttons = new List<RadioButton>();
         private int selectedIndex = -1;
         private bool updating;
@@ -661,7 +625,7 @@ namespace DevExpress.XtraEditors
         public RadioGroup()
         {
             properties = new RepositoryItemRadioGroup();
-            support = new EditorSupport(this, properties, ApplyProperties);
+            new EditorSupport(this, properties, ApplyProperties);
             ApplyProperties();
         }
 
@@ -746,12 +710,6 @@ namespace DevExpress.XtraEditors
                 buttons[i].Bounds = new Rectangle(i % columns * area.Width / columns + 2, i / columns * area.Height / rows,
                     area.Width / columns - 2, area.Height / rows);
         }
-
-        protected override void OnValidating(CancelEventArgs e)
-        {
-            base.OnValidating(e);
-            support.Validate(e, EditValue);
-        }
     }
 
     public class PictureEdit : PictureBox, BaseEdit
@@ -777,12 +735,9 @@ namespace DevExpress.XtraEditors
             get { return editValue; }
             set
             {
-                bool changed = !Equals(editValue, value);
                 editValue = value;
                 byte[] bytes = value as byte[];
                 base.Image = bytes != null ? Image.FromStream(new MemoryStream(bytes)) : value as Image;
-                if (changed)
-                    properties.RaiseEditValueChanged();
             }
         }
 
@@ -790,12 +745,6 @@ namespace DevExpress.XtraEditors
         {
             get { return base.Image; }
             set { EditValue = value; }
-        }
-
-        public event EventHandler EditValueChanged
-        {
-            add { properties.EditValueChanged += value; }
-            remove { properties.EditValueChanged -= value; }
         }
 
         public SuperToolTip SuperTip
@@ -824,22 +773,6 @@ namespace DevExpress.XtraEditors
             BorderStyle = properties.BorderStyle == BorderStyles.NoBorder ? BorderStyle.None : BorderStyle.FixedSingle;
             properties.Appearance.ApplyTo(this);
         }
-
-        /// <summary>The picture menu (texts from the active localizer), unless Properties.ShowMenu is off.</summary>
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            base.OnMouseUp(e);
-            if (e.Button != MouseButtons.Right || !properties.ShowMenu)
-                return;
-            bool editable = !properties.ReadOnly;
-            ContextMenuStrip menu = new ContextMenuStrip();
-            TextEdit.AddItem(menu, StringId.PictureEditMenuCut, editable && base.Image != null, delegate { Clipboard.SetImage(base.Image); EditValue = null; });
-            TextEdit.AddItem(menu, StringId.PictureEditMenuCopy, base.Image != null, delegate { Clipboard.SetImage(base.Image); });
-            TextEdit.AddItem(menu, StringId.PictureEditMenuPaste, editable, delegate { if (Clipboard.ContainsImage()) EditValue = Clipboard.GetImage(); });
-            TextEdit.AddItem(menu, StringId.PictureEditMenuDelete, editable && base.Image != null, delegate { EditValue = null; });
-            menu.Closed += delegate { BeginInvoke((MethodInvoker)menu.Dispose); };
-            menu.Show(this, e.Location);
-        }
     }
 
     public class HyperLinkEdit : LinkLabel, BaseEdit
@@ -861,23 +794,20 @@ namespace DevExpress.XtraEditors
             get { return editValue; }
             set
             {
-                bool changed = !Equals(editValue, value);
                 editValue = value;
                 Text = value == null ? "" : value.ToString();
-                if (changed)
-                    properties.RaiseEditValueChanged();
             }
         }
 
         public event OpenLinkEventHandler OpenLink;
 
-        /// <summary>Raises OpenLink with the current value; unless handled, opens the (possibly replaced) value.</summary>
+        /// <summary>Raises OpenLink with the current value, then opens the (possibly replaced) value.</summary>
         protected override void OnLinkClicked(LinkLabelLinkClickedEventArgs e)
         {
             base.OnLinkClicked(e);
             OpenLinkEventArgs args = new OpenLinkEventArgs(editValue);
             OpenLink?.Invoke(this, args);
-            if (args.Handled || args.EditValue == null || args.EditValue.ToString().Length == 0)
+            if (args.EditValue == null || args.EditValue.ToString().Length == 0)
                 return;
             try { Process.Start(args.EditValue.ToString()); }
             catch (Win32Exception) { }

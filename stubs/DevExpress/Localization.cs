@@ -1,5 +1,5 @@
-// Stands in for the DevExpress editor and grid localizers (DevExpress.XtraEditors.Controls.Localizer,
-// EditResLocalizer, DevExpress.XtraGrid.Localization.GridLocalizer) and their string ids.
+// Stands in for the DevExpress editor and grid localizers (DevExpress.XtraEditors.Controls.EditResLocalizer,
+// DevExpress.XtraGrid.Localization.GridLocalizer) and their string ids.
 using DevExpress.Utils.Localization;
 
 namespace DevExpress.XtraEditors.Controls
@@ -23,15 +23,12 @@ namespace DevExpress.XtraEditors.Controls
     }
 
     /// <summary>Editor strings; Active is shared with XtraLocalizer&lt;StringId&gt;.</summary>
-    public class Localizer : XtraLocalizer<StringId>
+    public class EditResLocalizer : XtraLocalizer<StringId>
     {
         public override string GetLocalizedString(StringId id)
         {
             switch (id)
             {
-                case StringId.Cancel: return "Cancel";
-                case StringId.OK: return "OK";
-                case StringId.CaptionError: return "Error";
                 case StringId.InvalidValueText: return "Invalid Value";
                 case StringId.TextEditMenuUndo: return "&Undo";
                 case StringId.TextEditMenuCut: return "Cu&t";
@@ -39,16 +36,10 @@ namespace DevExpress.XtraEditors.Controls
                 case StringId.TextEditMenuPaste: return "&Paste";
                 case StringId.TextEditMenuDelete: return "&Delete";
                 case StringId.TextEditMenuSelectAll: return "Select &All";
-                case StringId.PictureEditMenuCut: return "Cut";
-                case StringId.PictureEditMenuCopy: return "Copy";
-                case StringId.PictureEditMenuPaste: return "Paste";
-                case StringId.PictureEditMenuDelete: return "Delete";
                 default: return base.GetLocalizedString(id);
             }
         }
     }
-
-    public class EditResLocalizer : Localizer { }
 
     internal static class Texts
     {

@@ -10,8 +10,8 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraEditors
 {
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
-    public enum ImageAlignToText { None, LeftTop, LeftCenter, LeftBottom, RightTop, RightCenter, RightBottom, TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
+    public enum LabelAutoSizeMode { Default, None, Vertical }
+    public enum ImageAlignToText { None, LeftBottom }
 
     public class XtraUserControl : UserControl { }
 
@@ -29,8 +29,9 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>
-    /// A label. AutoSizeMode Default/Horizontal fits the text; Vertical keeps the width, wraps and
-    /// grows in height; None keeps the size. ImageAlignToText puts the Appearance image beside the text.
+    /// A label. AutoSizeMode Default fits the text; Vertical keeps the width, wraps and grows in
+    /// height; None keeps the size. ImageAlignToText LeftBottom puts the Appearance image left of the
+    /// text, at its bottom.
     /// </summary>
     public class LabelControl : Label
     {
@@ -52,7 +53,7 @@ namespace DevExpress.XtraEditors
             set
             {
                 autoSizeMode = value;
-                AutoSize = value == LabelAutoSizeMode.Default || value == LabelAutoSizeMode.Horizontal;
+                AutoSize = value == LabelAutoSizeMode.Default;
                 FitHeight();
             }
         }
@@ -66,8 +67,6 @@ namespace DevExpress.XtraEditors
         private void ApplyAppearance()
         {
             Appearance.ApplyTo(this);
-            HorzAlignment h = Appearance.Options.UseTextOptions ? Appearance.TextOptions.HAlignment : HorzAlignment.Default;
-            TextAlign = h == HorzAlignment.Center ? ContentAlignment.TopCenter : h == HorzAlignment.Far ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
             Invalidate();
             FitHeight();
         }
@@ -90,41 +89,16 @@ namespace DevExpress.XtraEditors
         protected override void OnPaint(PaintEventArgs e)
         {
             Image image = Appearance.GetImage();
-            if (image == null)
+            if (image == null || imageAlignToText != ImageAlignToText.LeftBottom)
             {
                 base.OnPaint(e);
                 return;
             }
             Rectangle area = ClientRectangle;
-            int x = area.X, y;
-            switch (imageAlignToText)
-            {
-                case ImageAlignToText.LeftTop: y = area.Y; break;
-                case ImageAlignToText.LeftCenter: y = area.Y + (area.Height - image.Height) / 2; break;
-                case ImageAlignToText.LeftBottom: y = area.Bottom - image.Height; break;
-                default:
-                    base.OnPaint(e);
-                    e.Graphics.DrawImage(image, AlignImage(area, image.Size, Appearance.ImageAlign));
-                    return;
-            }
-            e.Graphics.DrawImage(image, x, y, image.Width, image.Height);
-            Rectangle text = new Rectangle(x + image.Width + 3, area.Y, Math.Max(0, area.Width - image.Width - 3), area.Height);
+            e.Graphics.DrawImage(image, area.X, area.Bottom - image.Height, image.Width, image.Height);
+            Rectangle text = new Rectangle(area.X + image.Width + 3, area.Y, Math.Max(0, area.Width - image.Width - 3), area.Height);
             TextRenderer.DrawText(e.Graphics, Text, Font, text, Enabled ? ForeColor : SystemColors.GrayText,
                 TextFormatFlags.WordBreak | TextFormatFlags.Bottom | TextFormatFlags.Left);
-        }
-
-        private static Rectangle AlignImage(Rectangle area, Size size, ContentAlignment align)
-        {
-            int x = area.X, y = area.Y;
-            if ((align & (ContentAlignment.TopCenter | ContentAlignment.MiddleCenter | ContentAlignment.BottomCenter)) != 0)
-                x += (area.Width - size.Width) / 2;
-            else if ((align & (ContentAlignment.TopRight | ContentAlignment.MiddleRight | ContentAlignment.BottomRight)) != 0)
-                x = area.Right - size.Width;
-            if ((align & (ContentAlignment.MiddleLeft | ContentAlignment.MiddleCenter | ContentAlignment.MiddleRight)) != 0)
-                y += (area.Height - size.Height) / 2;
-            else if ((align & (ContentAlignment.BottomLeft | ContentAlignment.BottomCenter | ContentAlignment.BottomRight)) != 0)
-                y = area.Bottom - size.Height;
-            return new Rectangle(new Point(x, y), size);
         }
     }
 
@@ -169,8 +143,8 @@ namespace DevExpress.XtraEditors
         private void ApplyAppearance()
         {
             Appearance.ApplyTo(this);
-            HorzAlignment h = Appearance.Options.UseTextOptions ? Appearance.TextOptions.HAlignment : HorzAlignment.Default;
-            TextAlign = h == HorzAlignment.Near ? ContentAlignment.MiddleLeft : h == HorzAlignment.Far ? ContentAlignment.MiddleRight : ContentAlignment.MiddleCenter;
+            bool near = Appearance.Options.UseTextOptions && Appearance.TextOptions.HAlignment == HorzAlignment.Near;
+            TextAlign = near ? ContentAlignment.MiddleLeft : ContentAlignment.MiddleCenter;
         }
     }
 }

@@ -47,7 +47,6 @@ namespace DevExpress.XtraEditors
             {
                 if (syncing == 0)
                     SetEditValue(box.Text, false);
-                OnTextChanged(EventArgs.Empty);
             };
             box.KeyDown += delegate(object sender, KeyEventArgs e)
             {
@@ -82,30 +81,6 @@ namespace DevExpress.XtraEditors
         {
             get { return editValue; }
             set { SetEditValue(value, true); }
-        }
-
-        public override string Text
-        {
-            get { return box == null ? base.Text : box.Text; }
-            set
-            {
-                if (box == null)
-                    base.Text = value;
-                else
-                    EditValue = value;
-            }
-        }
-
-        public event EventHandler EditValueChanged
-        {
-            add { properties.EditValueChanged += value; }
-            remove { properties.EditValueChanged -= value; }
-        }
-
-        public event CancelEventHandler QueryPopUp
-        {
-            add { properties.QueryPopUp += value; }
-            remove { properties.QueryPopUp -= value; }
         }
 
         public event CancelEventHandler QueryCloseUp

@@ -13,7 +13,7 @@ using DevExpress.XtraEditors.Mask;
 
 namespace DevExpress.XtraEditors.Mask
 {
-    public enum MaskType { None, DateTime, DateTimeAdvancingCaret, Numeric, RegEx, Regular, Simple, Custom }
+    public enum MaskType { None, RegEx }
 
     public class MaskProperties
     {
@@ -361,15 +361,13 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemComboBox : RepositoryItemPopupBase
     {
         public RepositoryItemComboBox() { Items = new ComboBoxItemCollection(); }
-        public ComboBoxItemCollection Items { get; protected set; }
+        public ComboBoxItemCollection Items { get; private set; }
     }
 
     public class RepositoryItemImageComboBox : RepositoryItemComboBox
     {
         private object smallImages;
 
-        public RepositoryItemImageComboBox() { base.Items = Items = new ImageComboBoxItemCollection(); }
-        public new ImageComboBoxItemCollection Items { get; private set; }
         public object SmallImages { get { return smallImages; } set { smallImages = value; OnChanged(); } }
     }
 
@@ -486,10 +484,10 @@ namespace DevExpress.XtraEditors.Repository
     {
         private BorderStyles borderStyle;
         public BorderStyles BorderStyle { get { return borderStyle; } set { borderStyle = value; OnChanged(); } }
-        public bool ShowMenu { get; set; } = true;
+        public bool ShowMenu { get; set; }
     }
 
-    public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit { }
+    public class RepositoryItemHyperLinkEdit : RepositoryItem { }
 
     public class RepositoryItemMarqueeProgressBar : RepositoryItem { }
 }

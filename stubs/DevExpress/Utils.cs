@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.LookAndFeel
 {
-    public enum TouchUIMode { Default, True, False }
+    public enum TouchUIMode { Default, False }
 
     /// <summary>Skin settings; the stand-in always draws with the system look.</summary>
     public class UserLookAndFeel
@@ -22,8 +22,8 @@ namespace DevExpress.LookAndFeel
 
 namespace DevExpress.Utils
 {
-    public enum WordWrap { Default, Wrap, NoWrap }
-    public enum HorzAlignment { Default, Near, Center, Far }
+    public enum WordWrap { Default, Wrap }
+    public enum HorzAlignment { Default, Near }
 
     public class AppearanceOptions
     {

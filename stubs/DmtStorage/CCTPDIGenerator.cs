@@ -49,9 +49,6 @@ namespace Lorbemex.DMT.DMTStorage.CCTPDIGenerator
         /// </summary>
         public void Serialize(string path)
         {
-            if (fileContent == null)
-                throw new InvalidOperationException("Contenuto del file non impostato");
-
             string hash;
             using (SHA256 sha = SHA256.Create())
             {

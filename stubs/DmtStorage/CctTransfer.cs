@@ -109,8 +109,6 @@ namespace Lorbemex.DMT.DmtStorage.CctTransfer
             string owner;
             if (credential == null || !Store.Credentials.TryGetValue(credential, out owner) || owner != userName)
                 return new UploadResult { IsFault = true, FaultCode = "401", FaultMessage = "Credenziale non valida" };
-            if (!File.Exists(filePath))
-                return new UploadResult { IsFault = true, FaultCode = "404", FaultMessage = "File non trovato: " + filePath };
 
             lock (Store.Lock)
             {
@@ -119,8 +117,6 @@ namespace Lorbemex.DMT.DmtStorage.CctTransfer
                 string counterPath = Path.Combine(folder, "IdPdI.txt");
                 int idPdI = File.Exists(counterPath) ? int.Parse(File.ReadAllText(counterPath).Trim()) + 1 : 1;
                 File.Copy(filePath, Path.Combine(folder, idPdI + "_" + Path.GetFileName(filePath)), true);
-                File.AppendAllText(Path.Combine(folder, "uploads.txt"),
-                    string.Join("\t", idPdI, userName, soggetto.IdPaese + soggetto.PartitaIVA, soggetto.CodiceFiscale, soggetto.Denominazione, Path.GetFileName(filePath)) + Environment.NewLine);
                 File.WriteAllText(counterPath, idPdI.ToString());
                 return new UploadResult { IdPdI = idPdI };
             }

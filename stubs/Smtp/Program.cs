@@ -1,5 +1,5 @@
 // Stand-in for the SMTP relay (smtp.sendgrid.net:587, no TLS) that SendEmail sends through.
-// Listens on 127.0.0.1, takes AUTH LOGIN/PLAIN, and writes each mail it receives to
+// Listens on 127.0.0.1, takes AUTH LOGIN, and writes each mail it receives to
 // <mailFolder>/<time>-<n>.eml. Usage: SmtpStub [port (587)] [mailFolder (./mail)]
 using System;
 using System.IO;
@@ -39,7 +39,6 @@ namespace SmtpStub
                 StreamReader reader = new StreamReader(stream, new UTF8Encoding(false));
                 StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false)) { NewLine = "\r\n", AutoFlush = true };
                 bool authenticated = false;
-                string from = null;
                 StringBuilder to = new StringBuilder();
                 writer.WriteLine("220 127.0.0.1 ESMTP stand-in ready");
                 string line;
@@ -51,11 +50,8 @@ namespace SmtpStub
                     {
                         case "EHLO":
                             writer.WriteLine("250-127.0.0.1");
-                            writer.WriteLine("250-AUTH LOGIN PLAIN");
+                            writer.WriteLine("250-AUTH LOGIN");
                             writer.WriteLine("250 8BITMIME");
-                            break;
-                        case "HELO":
-                            writer.WriteLine("250 127.0.0.1");
                             break;
                         case "AUTH":
                             authenticated = Auth(arg, reader, writer);
@@ -67,37 +63,17 @@ namespace SmtpStub
                                 writer.WriteLine("530 Authentication required");
                                 break;
                             }
-                            from = arg;
                             to.Clear();
                             writer.WriteLine("250 OK");
                             break;
                         case "RCPT":
-                            if (from == null)
-                            {
-                                writer.WriteLine("503 MAIL first");
-                                break;
-                            }
                             to.Append(to.Length > 0 ? ", " : "").Append(arg.Substring(arg.IndexOf(':') + 1).Trim());
                             writer.WriteLine("250 OK");
                             break;
                         case "DATA":
-                            if (to.Length == 0)
-                            {
-                                writer.WriteLine("503 RCPT first");
-                                break;
-                            }
                             writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
                             string file = Save(reader, to.ToString());
-                            from = null;
                             writer.WriteLine("250 OK queued as " + Path.GetFileName(file));
-                            break;
-                        case "RSET":
-                            from = null;
-                            to.Clear();
-                            writer.WriteLine("250 OK");
-                            break;
-                        case "NOOP":
-                            writer.WriteLine("250 OK");
                             break;
                         case "QUIT":
                             writer.WriteLine("221 Bye");
@@ -110,35 +86,16 @@ namespace SmtpStub
             }
         }
 
-        /// <summary>AUTH LOGIN or PLAIN: any user name with a non-empty password is taken.</summary>
+        /// <summary>AUTH LOGIN, the user name sent with the command or asked for: any user with a password is taken.</summary>
         static bool Auth(string arg, StreamReader reader, StreamWriter writer)
         {
-            string[] parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            string mechanism = parts.Length > 0 ? parts[0].ToUpperInvariant() : "";
-            try
+            if (!arg.Contains(' '))
             {
-                if (mechanism == "LOGIN")
-                {
-                    string user = parts.Length > 1 ? parts[1] : Ask(reader, writer, "334 VXNlcm5hbWU6");
-                    string password = Ask(reader, writer, "334 UGFzc3dvcmQ6");
-                    return Convert.FromBase64String(user).Length > 0 && Convert.FromBase64String(password).Length > 0;
-                }
-                if (mechanism == "PLAIN")
-                {
-                    string[] fields = Encoding.UTF8.GetString(Convert.FromBase64String(parts.Length > 1 ? parts[1] : Ask(reader, writer, "334 "))).Split('\0');
-                    return fields.Length == 3 && fields[1].Length > 0 && fields[2].Length > 0;
-                }
+                writer.WriteLine("334 VXNlcm5hbWU6");
+                reader.ReadLine();
             }
-            catch (FormatException)
-            {
-            }
-            return false;
-        }
-
-        static string Ask(StreamReader reader, StreamWriter writer, string prompt)
-        {
-            writer.WriteLine(prompt);
-            return reader.ReadLine() ?? "";
+            writer.WriteLine("334 UGFzc3dvcmQ6");
+            return !string.IsNullOrEmpty(reader.ReadLine());
         }
 
         static string Save(StreamReader reader, string recipients)

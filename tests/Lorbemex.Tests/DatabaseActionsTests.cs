@@ -1,10 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Lorbemex.LorvaRex.Provisioning;
 using Lorbemex.Provisioning;
 using Xunit;
+using static Lorbemex.Tests.SqlServerStandIn;
 
 namespace Lorbemex.Tests
 {
@@ -20,17 +20,13 @@ namespace Lorbemex.Tests
         /// A database made by CreateDatabaseAction, as on the create path (index 0) with an SQL login:
         /// a new one, or an empty one already on the server (the page offers both).
         /// </summary>
-        private static string CreateDatabase(string prefix, bool empty = false)
+        internal static string CreateDatabase(string prefix, bool empty = false)
         {
-            string name = SqlServerStandIn.NewName(prefix);
+            string name = NewName(prefix);
             if (empty)
                 Scalar("master", "CREATE DATABASE [" + name + "]");
             var action = new CreateDatabaseAction(0) { MustExecute = true, DatabaseName = name };
-            action.SysAdminConnectionStringBuilder.DataSource = SqlServerStandIn.Server;
-            action.SysAdminConnectionStringBuilder.InitialCatalog = "master";
-            action.SysAdminConnectionStringBuilder.IntegratedSecurity = false;
-            action.SysAdminConnectionStringBuilder.UserID = "sa";
-            action.SysAdminConnectionStringBuilder.Password = "Sa-Passw0rd";
+            action.SysAdminConnectionStringBuilder.ConnectionString = Builder("master").ConnectionString;
             Succeeded<DatabaseCreatedState>(action.Execute(true));
             return name;
         }
@@ -41,32 +37,12 @@ namespace Lorbemex.Tests
             Assert.True(state is T, (state as ErrorState)?.Exception?.ToString() ?? state?.ToString());
         }
 
-        private static object Scalar(string database, string sql)
-        {
-            using (var connection = new SqlConnection(SqlServerStandIn.Builder(database).ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
-            }
-        }
-
         private static DataTable Rows(string database, string sql)
         {
             var table = new DataTable();
-            using (var adapter = new SqlDataAdapter(sql, SqlServerStandIn.Builder(database).ConnectionString))
+            using (var adapter = new SqlDataAdapter(sql, Builder(database).ConnectionString))
                 adapter.Fill(table);
             return table;
-        }
-
-        [Fact]
-        public void CreateDatabaseActionBuildsTheDatabaseAtTheCurrentRelease()
-        {
-            string name = CreateDatabase("LorvaRexCreate");
-
-            Assert.Equal(64, Scalar(name, "SELECT MAX(IDRelease) FROM Release"));
-            Assert.Equal("DMT 3.9.9", Scalar(name, "SELECT Descrizione FROM ComponenteSwAbilitata WHERE NomeCompSW = '**VERS__'"));
-            Assert.Equal(1, Scalar(name, "SELECT COUNT(*) FROM HUB_Servizi"));
         }
 
         [Fact]
@@ -78,85 +54,27 @@ namespace Lorbemex.Tests
         }
 
         [Fact]
-        public void UpdateDatabaseActionBringsAnOlderDatabaseUpToTheRelease()
+        public void UpdateDatabaseActionBringsAnOlderDatabaseUpToTheReleaseWithEveryOptionalItem()
         {
             string name = CreateDatabase("LorvaRexUpdate");
-            Scalar(name, "DELETE FROM Release WHERE IDRelease > 62; DROP TABLE HUB_Servizi");
-            var action = new UpdateDatabaseAction(1) { MustExecute = true, IDUtenteAmministratore = 1 };
-            action.ConnectionString = SqlServerStandIn.Builder(name).ConnectionString;
-            action.DatabaseName = name;
-            action.BackupRequired = false;
-            action.IDVoceList = new List<int>();
+            // Back to release 62 (3.9.7): every item pending, the 3.9.9 process 318 not there yet.
+            Scalar(name, "DELETE FROM Release WHERE IDRelease > 62; DROP TABLE HUB_Servizi; UPDATE VoceDaAggiornare SET Stato = 0; DELETE FROM ProcessoPerFunzione WHERE IDProcesso = 318");
+            // A personal menu entry under Movimenti; goods on approval (process 75): a load and the return linked to it.
+            Scalar(name, "INSERT INTO VoceMenu VALUES (4, 2, 0, 10001, 'Personale', 1, 0, NULL); INSERT INTO Oggetto VALUES (1, 189, 'DDT 1'); " +
+                "INSERT INTO Movimento (IDMovimento, IDMovimentoCollegato, IDOggetto, IDTipoOggetto, IDFunzione, IDProcessoPerFunzione, VirtualDelete) VALUES (1, NULL, 1, 189, 1, 3, 0), (2, 1, 1, 189, 1, 3, 0)");
+            var action = new UpdateDatabaseAction(1) { MustExecute = true, IDUtenteAmministratore = 1, DatabaseName = name, ConnectionString = Builder(name).ConnectionString };
+            // Every optional item of the configuration, as the user could tick them all.
+            action.IDVoceList = new System.Collections.Generic.List<int> { 2, 3, 4, 8, 9, 11 };
 
             Succeeded<DatabaseUpdatedState>(action.Execute(true));
 
             Assert.Equal(3, Scalar(name, "SELECT COUNT(*) FROM Release WHERE IDRelease BETWEEN 62 AND 64 AND DBUPEseguito = 1"));
             Assert.Equal(1, Scalar(name, "SELECT COUNT(*) FROM HUB_Servizi"));
-            Assert.Equal(0, Scalar(name, "SELECT COUNT(*) FROM VoceDaAggiornare WHERE Richiesto <> 0 AND Stato = 0"));
-        }
-
-        [Fact]
-        public void CompanyDataActionFillsTheNewCompany()
-        {
-            string name = CreateDatabase("LorvaRexCompany");
-            var action = new CompanyDataAction(0) { MustExecute = true };
-            action.DatabaseConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder(name).ConnectionString;
-            action.LastName = "Rossi Srl";
-            action.FirstName = "";
-            action.NaturalPerson = false;
-            action.VatCode = "01234567890";
-            action.TaxCode = "01234567890";
-            action.Street = "Via Roma 1";
-            action.IDComune = 1;
-            action.CAP = "20100";
-            action.Telefono = "0212345";
-            action.Email = "info@rossi.it";
-            action.CompanyActivity = "Commercio";
-            action.CodActivity = 2;
-            action.TaxLiquidation = 1;
-            action.StartExercise = new DateTime(2027, 1, 1);
-            action.EndExercise = new DateTime(2027, 12, 31);
-
-            Succeeded<CompanyDataCreatedState>(action.Execute(true));
-
-            Assert.Equal("01234567890", Scalar(name, "SELECT PartitaIva FROM Anagrafica WHERE Anagrafica = 'Rossi Srl'"));
-            Assert.Equal("Esercizio 2027", Scalar(name, "SELECT Esercizio FROM Esercizio WHERE IDAzienda = 1"));
-            Assert.Equal(new DateTime(2027, 12, 31), Scalar(name, "SELECT DataFine FROM Esercizio WHERE IDAzienda = 1"));
-            Assert.Equal("Via Roma 1", Scalar(name, "SELECT Indirizzo FROM Filiale WHERE IDFiliale = 1"));
-            Assert.Equal(2, Scalar(name, "SELECT IDCodiceAttivita FROM AttivitaAziendaPerPeriodoIva WHERE IDAttivitaAzienda = 1"));
-        }
-
-        [Fact]
-        public void CreateCompanyPDCActionCopiesTheChartOfAccountsModel()
-        {
-            string name = CreateDatabase("LorvaRexPDC");
-            var action = new CreateCompanyPDCAction(1) { MustExecute = true, IDModelloPDC = 1, Anagrafica = "*** AZIENDA NUOVA ***" };
-            action.DatabaseConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder(name).ConnectionString;
-
-            Succeeded<CompanyPDCCreatedState>(action.Execute(true));
-
-            Assert.Equal(Scalar(name, "SELECT COUNT(*) FROM ContoPDCXModelloPDC WHERE IDModelloPDC = 1"), Scalar(name, "SELECT COUNT(*) FROM ContoPDC"));
-            Assert.Equal(1, Scalar(name, "SELECT COUNT(*) FROM PianoDeiConti WHERE IDAzienda = 1 AND IDEsercizio = 1"));
-            Assert.Equal(Scalar(name, "SELECT IDContoPDC FROM ContoPDC WHERE Codice = '010101'"), Scalar(name, "SELECT IDContoCassa FROM PersonalizzazionePerFiliale WHERE IDFiliale = 1"));
-        }
-
-        [Fact]
-        public void SecurityUsersActionCreatesTheLoginAndTheUser()
-        {
-            string name = CreateDatabase("LorvaRexUsers");
-            string login = SqlServerStandIn.NewName("mrossi");
-            var action = new SecurityUsersAction(0) { MustExecute = true, DatabaseName = name, DomainName = null, UserName = login, Password = "Pw-12345" };
-            action.SysAdminConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder("master").ConnectionString;
-
-            Succeeded<SecurityUserCreatedState>(action.Execute(true));
-
-            DataTable user = Rows(name, "SELECT AutentificaNT, Amministratore, Password FROM Utente WHERE Utente = '" + login + "'");
-            Assert.False((bool)user.Rows[0]["AutentificaNT"]);
-            Assert.True((bool)user.Rows[0]["Amministratore"]);
-            Assert.NotEqual("Pw-12345", user.Rows[0]["Password"]);
-            // The new login opens the database.
-            using (var connection = new SqlConnection(new SqlConnectionStringBuilder(SqlServerStandIn.Builder(name).ConnectionString) { UserID = login, Password = "Pw-12345" }.ConnectionString))
-                connection.Open();
+            Assert.Equal(0, Scalar(name, "SELECT COUNT(*) FROM VoceDaAggiornare WHERE Stato = 0"));
+            // The menu was rebuilt with the personal entry carried over under the new Movimenti.
+            Assert.Equal(1, Scalar(name, "SELECT COUNT(*) FROM VoceMenu v INNER JOIN VoceMenu p ON p.IDVoceMenu = v.IDVoceMenuPadre WHERE v.IDFunzione = 10001 AND p.VoceMenu = 'Movimenti' AND p.IDVoceMenu > 4"));
+            // Both were copied onto process 318 (3 and 4), the copy of the return linked to the copy of the load.
+            Assert.Equal(3, Scalar(name, "SELECT m.IDMovimentoCollegato FROM Movimento m INNER JOIN ProcessoPerFunzione p ON p.IDProcessoPerFunzione = m.IDProcessoPerFunzione WHERE m.IDMovimento = 4 AND p.IDProcesso = 318"));
         }
 
         private static DataTable Modules(params object[] rows)
@@ -176,7 +94,7 @@ namespace Lorbemex.Tests
         {
             string name = CreateDatabase("LorvaRexActivation");
             var action = new ActivationAction(0) { MustExecute = true, DelayActivation = false, ActivationLicenseValid = false };
-            action.DatabaseConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder(name).ConnectionString;
+            action.DatabaseConnectionStringBuilder.ConnectionString = Builder(name).ConnectionString;
             action.ActivationModules = Modules("**VERS__", "DMT 3.9.9", 1, "*IDSW___", "SERIALE1", 0, "*IDHW___", "0123456789ABCDEF", 0,
                 "**CODKEY", "CHIAVE", 0, "MODCONTA", "Contabilita", 2, "MODMAGAZ", "Magazzino", 3, "MODGDPR_", "Registro trattamenti GDPR", 0);
 
@@ -193,18 +111,5 @@ namespace Lorbemex.Tests
             Assert.Equal(3, Scalar(name, "SELECT COUNT(*) FROM ComponenteSwAttiva WHERE IdHWPC = ''"));
         }
 
-        [Fact]
-        public void DelayedActivationOnlyStampsTheVersion()
-        {
-            string name = CreateDatabase("LorvaRexDelay");
-            Scalar(name, "UPDATE ComponenteSwAbilitata SET Descrizione = 'DMT 3.9.7' WHERE NomeCompSW = '**VERS__'");
-            var action = new ActivationAction(0) { DelayActivation = true, MustExecute = false, VersionDescription = "DMT 3.9.9" };
-            action.DatabaseConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder(name).ConnectionString;
-
-            Succeeded<ActiveState>(action.Execute(true));
-
-            Assert.Equal("DMT 3.9.9", Scalar(name, "SELECT Descrizione FROM ComponenteSwAbilitata WHERE NomeCompSW = '**VERS__'"));
-            Assert.Equal(0, Scalar(name, "SELECT COUNT(*) FROM ComponenteSwAttiva"));
-        }
     }
 }

@@ -21,19 +21,13 @@ namespace Lorbemex.Tests
         private const string ClientKey = CompanyKey + @"\LorvaRex";
         private readonly bool companyKeyExisted;
         private readonly object clientBefore;
-        private readonly string database = SqlServerStandIn.NewName("LorvaRexHost");
+        private readonly string database = DatabaseActionsTests.CreateDatabase("LorvaRexHost");
 
         public ManagerEntryPointTests()
         {
             using (RegistryKey company = Registry.LocalMachine.OpenSubKey(CompanyKey))
                 companyKeyExisted = company != null;
             clientBefore = Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + ClientKey, "Client", null);
-
-            var create = (CreateDatabaseAction)NewManager().Areas["DbArea"].Actions["CreateDatabaseAction"];
-            create.MustExecute = true;
-            create.DatabaseName = database;
-            create.SysAdminConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder("master").ConnectionString;
-            Assert.IsType<DatabaseCreatedState>(create.Execute(true));
         }
 
         public void Dispose()
@@ -61,12 +55,7 @@ namespace Lorbemex.Tests
 
         private object Sql(string sql)
         {
-            using (SqlConnection connection = Connection())
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
-            }
+            return SqlServerStandIn.Scalar(database, sql);
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace Lorbemex.Tests
             x.CreateDeliveryLocations();
             JToken location = Held(x, "customers/10/delivery-locations").Single();
             Assert.Equal("Via Roma 1", (string)location["address"]);
-            Assert.Equal((int)location["deliveryLocationNumber"], (int)Held(x, "customers/10")["defaultDeliveryLocation"]["deliveryLocationNumber"]);
+            Assert.Equal((int)location["deliveryLocationNumber"], (int)Held(x, "customers").Single(c => (int)c["customerNumber"] == 10)["defaultDeliveryLocation"]["deliveryLocationNumber"]);
             Assert.Equal(new[] { "Via Po 2" }, Names(Held(x, "customers/11/delivery-locations"), "address"));
         }
 

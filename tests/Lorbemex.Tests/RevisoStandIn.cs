@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using Lorbemex.TS.ComConvertToReviso.Data;
@@ -16,54 +13,20 @@ using Xunit;
 namespace Lorbemex.Tests
 {
     /// <summary>
-    /// Connects to the Reviso stand-in (127.0.0.1:18181) and the SMTP stand-in (127.0.0.1:587) that the
-    /// test command starts; a stand-in not running is started here from stubs/*/bin and stopped at the end.
+    /// The Reviso stand-in (127.0.0.1:18181) and the SMTP stand-in (127.0.0.1:587), whose mails are
+    /// in MailDir.
     /// </summary>
-    public class RevisoStandIn : IDisposable
+    public class RevisoStandIn : StandIn
     {
         public const string Url = "http://127.0.0.1:18181";
         public readonly string MailDir = Environment.GetEnvironmentVariable("LORBEMEX_MAIL_DIR");
-        private readonly List<Process> started = new List<Process>();
 
         public RevisoStandIn()
         {
-            if (!Listening(18181))
-                Start("Reviso", 18181, Path.Combine(Path.GetTempPath(), "reviso-" + Guid.NewGuid().ToString("N")));
-            if (!Listening(587))
-                Start("Smtp", 587, MailDir = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N")));
-        }
-
-        private static bool Listening(int port)
-        {
-            try
-            {
-                using (TcpClient client = new TcpClient())
-                {
-                    client.Connect("127.0.0.1", port);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
-
-        private void Start(string name, int port, string folder)
-        {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Lorbemex.slnx")))
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            string dll = Path.Combine(root, "stubs", name, "bin", "Debug", "net10.0", name + ".dll");
-            started.Add(Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {port} \"{folder}\"") { UseShellExecute = false, RedirectStandardOutput = true }));
-            for (int i = 0; i < 100 && !Listening(port); i++)
-                System.Threading.Thread.Sleep(200);
-        }
-
-        public void Dispose()
-        {
-            foreach (Process p in started)
-                p.Kill();
+            Start("Reviso", 18181, "");
+            string mail = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
+            if (Start("Smtp", 587, "\"" + mail + "\""))
+                MailDir = mail;
         }
     }
 

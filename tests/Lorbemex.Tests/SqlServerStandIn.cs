@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
@@ -8,37 +9,35 @@ using Xunit;
 namespace Lorbemex.Tests
 {
     /// <summary>
-    /// Connects to the SQL Server stand-in (127.0.0.1:1433, sa password "Sa-Passw0rd") that the test
-    /// command starts; if none is listening it is started here from stubs/SqlServer/bin with a temporary
-    /// data folder and stopped at the end.
+    /// Starts a stand-in from stubs/name/bin when none listens on its port (the test command starts
+    /// them), and stops it at the end.
     /// </summary>
-    public class SqlServerStandIn : IDisposable
+    public abstract class StandIn : IDisposable
     {
-        public const string Server = "127.0.0.1,1433";
-        private Process started;
-        private string dataDir;
+        private readonly List<Process> started = new List<Process>();
 
-        public SqlServerStandIn()
+        /// <summary>Starts the stand-in with the port and args, unless one listens there; true when started.</summary>
+        protected bool Start(string name, int port, string args)
         {
-            if (Listening())
-                return;
+            if (Listening(port))
+                return false;
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Lorbemex.slnx")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
-            string dll = Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll");
-            dataDir = Path.Combine(Path.GetTempPath(), "sqldata-" + Guid.NewGuid().ToString("N"));
-            started = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" 1433 \"{dataDir}\" Sa-Passw0rd") { UseShellExecute = false });
-            for (int i = 0; i < 100 && !Listening(); i++)
+            string dll = Path.Combine(root, "stubs", name, "bin", "Debug", "net10.0", name + ".dll");
+            started.Add(Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {port} {args}") { UseShellExecute = false }));
+            for (int i = 0; i < 100 && !Listening(port); i++)
                 System.Threading.Thread.Sleep(200);
+            return true;
         }
 
-        private static bool Listening()
+        private static bool Listening(int port)
         {
             try
             {
                 using (TcpClient client = new TcpClient())
                 {
-                    client.Connect("127.0.0.1", 1433);
+                    client.Connect("127.0.0.1", port);
                     return true;
                 }
             }
@@ -46,6 +45,30 @@ namespace Lorbemex.Tests
             {
                 return false;
             }
+        }
+
+        public virtual void Dispose()
+        {
+            foreach (Process p in started)
+            {
+                p.Kill();
+                p.WaitForExit();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The SQL Server stand-in on 127.0.0.1:1433 (sa password "Sa-Passw0rd"); one started here keeps
+    /// its databases in a temporary folder.
+    /// </summary>
+    public class SqlServerStandIn : StandIn
+    {
+        public const string Server = "127.0.0.1,1433";
+        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "sqldata-" + Guid.NewGuid().ToString("N"));
+
+        public SqlServerStandIn()
+        {
+            Start("SqlServer", 1433, $"\"{dataDir}\" Sa-Passw0rd");
         }
 
         /// <summary>An sa connection to database (master for the sysadmin actions).</summary>
@@ -60,13 +83,22 @@ namespace Lorbemex.Tests
             return prefix + "_" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
-        public void Dispose()
+        /// <summary>The first value sql gives as sa on database.</summary>
+        public static object Scalar(string database, string sql)
         {
-            if (started == null)
-                return;
-            started.Kill();
-            started.WaitForExit();
-            Directory.Delete(dataDir, true);
+            using (var connection = new SqlConnection(Builder(database).ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (Directory.Exists(dataDir))
+                Directory.Delete(dataDir, true);
         }
     }
 

@@ -11,6 +11,7 @@ using Lorbemex.LorvaRex.Provisioning.Wizard;
 using Lorbemex.Provisioning;
 using Microsoft.Win32;
 using Xunit;
+using static Lorbemex.Tests.SqlServerStandIn;
 
 namespace Lorbemex.Tests
 {
@@ -82,6 +83,7 @@ namespace Lorbemex.Tests
                     Assert.True((int)OBRAZOProvisioningManager.DMTExecutionResult.DelayActivation == dialog.ProvisioningExecutionResult, dialog.ProvisioningExecutionResult + " " + failed);
                     Assert.False(dialog.Visible);
 
+                    Assert.Equal(64, Scalar(database, "SELECT MAX(IDRelease) FROM Release"));
                     Assert.Equal("Officine Prova Srl", Scalar(database, "SELECT a.Anagrafica FROM Azienda z INNER JOIN Anagrafica a ON a.IDAnagrafica = z.IDAnagrafica"));
                     Assert.NotEqual(0, Scalar(database, "SELECT COUNT(*) FROM ContoPDC"));
                     Assert.Equal(1, Scalar(database, "SELECT COUNT(*) FROM Utente WHERE Utente = '" + login + "'"));
@@ -164,16 +166,6 @@ namespace Lorbemex.Tests
             public override void Post(SendOrPostCallback d, object state)
             {
                 posted.Enqueue(() => d(state));
-            }
-        }
-
-        private static object Scalar(string database, string sql)
-        {
-            using (var connection = new SqlConnection(SqlServerStandIn.Builder(database).ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
             }
         }
 

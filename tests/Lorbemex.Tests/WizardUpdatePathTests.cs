@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -12,6 +11,7 @@ using Lorbemex.LorvaRex.Provisioning.Wizard;
 using Lorbemex.Provisioning;
 using Microsoft.Win32;
 using Xunit;
+using static Lorbemex.Tests.SqlServerStandIn;
 
 namespace Lorbemex.Tests
 {
@@ -50,7 +50,7 @@ namespace Lorbemex.Tests
         public void UpdatePathBringsAnOlderDatabaseToTheReleaseWithTheChosenOptionalUpdateAfterTheLockIsFreed()
         {
             string database = OlderDatabase("up");
-            Sql(database, "INSERT INTO Semaforo (IDSemaforo, IDUtente, IDFunzione, IDAzione, IDFiliale, IDTipoOggetto, IDOggetto, MachineID, Variato, DataAttivazione) VALUES (9, 1, 0, 1, 0, 120, 7, 'PC-UFFICIO', 0, GETDATE())");
+            Scalar(database, "INSERT INTO Semaforo (IDSemaforo, IDUtente, IDFunzione, IDAzione, IDFiliale, IDTipoOggetto, IDOggetto, MachineID, Variato, DataAttivazione) VALUES (9, 1, 0, 1, 0, 120, 7, 'PC-UFFICIO', 0, GETDATE())");
             var manager = new OBRAZOProvisioningManager();
             manager.Initialize();
             using (var dialog = new WizardDialog(manager))
@@ -82,7 +82,7 @@ namespace Lorbemex.Tests
                     if (lockDialog == null || lockShown)
                         return;
                     lockShown = true;
-                    Sql(database, "DELETE FROM Semaforo WHERE IDSemaforo = 9");
+                    Scalar(database, "DELETE FROM Semaforo WHERE IDSemaforo = 9");
                     Editor<SimpleButton>(lockDialog, "buttonRetry").PerformClick();
                 }))
                 {
@@ -93,10 +93,10 @@ namespace Lorbemex.Tests
 
                 Assert.True(lockShown);
                 Assert.True((int)OBRAZOProvisioningManager.DMTExecutionResult.DelayActivation == dialog.ProvisioningExecutionResult, Failures(manager));
-                Assert.Equal(64, Sql(database, "SELECT MAX(IDRelease) FROM Release"));
-                Assert.Equal(true, Sql(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 8"));
-                Assert.Equal(false, Sql(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 9"));
-                Assert.Equal(0, Sql(database, "SELECT COUNT(*) FROM Semaforo"));
+                Assert.Equal(64, Scalar(database, "SELECT MAX(IDRelease) FROM Release"));
+                Assert.Equal(true, Scalar(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 8"));
+                Assert.Equal(false, Scalar(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 9"));
+                Assert.Equal(0, Scalar(database, "SELECT COUNT(*) FROM Semaforo"));
                 Assert.Equal("Provider=SQLOLEDB.1;Initial Catalog=" + database + ";Data Source=" + SqlServerStandIn.Server, Setting("ConnectionString"));
             }
         }
@@ -104,11 +104,10 @@ namespace Lorbemex.Tests
         [Fact]
         public void ConnectPathWritesTheConnectionStringsOfTheChosenDatabase()
         {
-            string database = SqlServerStandIn.NewName("cn");
-            Create(database);
+            string database = DatabaseActionsTests.CreateDatabase("cn");
             // The login must be a user of the program. sa opens every database of the shared stand-in
             // at once, where a login without access waits for SqlClient's retry on each of them.
-            Sql(database, "INSERT INTO Utente (IDUtente, Utente, AutentificaNT, Amministratore, AccountBloccato) VALUES (2, 'sa', 0, 0, 0)");
+            Scalar(database, "INSERT INTO Utente (IDUtente, Utente, AutentificaNT, Amministratore, AccountBloccato) VALUES (2, 'sa', 0, 0, 0)");
             var manager = new OBRAZOProvisioningManager();
             manager.Initialize();
             using (var dialog = new WizardDialog(manager))
@@ -187,8 +186,8 @@ namespace Lorbemex.Tests
                 result = manager.Areas["DbArea"].Actions["UpdateDatabaseAction"].ShowWizardDialog(IntPtr.Zero, SqlServerStandIn.Builder(database).ConnectionString, database);
 
             Assert.Equal((int)FormExitCode.Continue, result);
-            Assert.Equal(false, Sql(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 8"));
-            Assert.Equal(true, Sql(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 9"));
+            Assert.Equal(false, Scalar(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 8"));
+            Assert.Equal(true, Scalar(database, "SELECT Stato FROM VoceDaAggiornare WHERE IDVoce = 9"));
         }
 
         #region helpers
@@ -260,32 +259,13 @@ namespace Lorbemex.Tests
             return string.Join("; ", manager.Areas.SelectMany(a => a.Actions).Select(a => a.LastExecutionState).OfType<ErrorState>().Select(e => e.Message));
         }
 
-        /// <summary>A database at the current release, made by the wizard's own CreateDatabaseAction.</summary>
-        private static void Create(string database)
-        {
-            var create = new CreateDatabaseAction(0) { MustExecute = true, DatabaseName = database };
-            create.SysAdminConnectionStringBuilder.ConnectionString = SqlServerStandIn.Builder("master").ConnectionString;
-            Assert.IsType<DatabaseCreatedState>(create.Execute(true));
-        }
-
         /// <summary>A database taken back to release 62 (3.9.7); the update scripts re-apply idempotently.</summary>
         private static string OlderDatabase(string prefix)
         {
-            string database = SqlServerStandIn.NewName(prefix);
-            Create(database);
-            Sql(database, "DELETE FROM Release WHERE IDRelease > 62");
-            Sql(database, "DROP TABLE HUB_Servizi");
+            string database = DatabaseActionsTests.CreateDatabase(prefix);
+            Scalar(database, "DELETE FROM Release WHERE IDRelease > 62");
+            Scalar(database, "DROP TABLE HUB_Servizi");
             return database;
-        }
-
-        private static object Sql(string database, string sql)
-        {
-            using (var connection = new SqlConnection(SqlServerStandIn.Builder(database).ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
-            }
         }
 
         private static object Setting(string name)

@@ -25,24 +25,15 @@ namespace Lorbemex.LorvaRex.Provisioning.Wizard
             this.labelEndText1.Text = Resources.WizardEndText1;
             this.labelEndText2.Text = Resources.WizardEndText2;
 
-            // The keys are the names the areas are registered under in the manager.
+            // The keys are the names the areas are registered under in the manager; each area has
+            // its picture and label named after it.
             areaPictures = new Dictionary<string, PictureEdit>();
-            areaPictures.Add("DbArea", pictureDbArea);
-            areaPictures.Add("SecurityUsersArea", pictureSecurityUsersArea);
-            areaPictures.Add("RegistryArea", pictureRegistryArea);
-            areaPictures.Add("ReportArea", pictureReportArea);
-            areaPictures.Add("CompanyDataArea", pictureCompanyDataArea);
-            areaPictures.Add("ActivationArea", pictureActivationArea);
-            areaPictures.Add("FileCopyArea", pictureFileCopyArea);
-
             areaLabels = new Dictionary<string, LabelControl>();
-            areaLabels.Add("DbArea", labelDbArea);
-            areaLabels.Add("SecurityUsersArea", labelSecurityUsersArea);
-            areaLabels.Add("RegistryArea", labelRegistryArea);
-            areaLabels.Add("ReportArea", labelReportArea);
-            areaLabels.Add("CompanyDataArea", labelCompanyDataArea);
-            areaLabels.Add("ActivationArea", labelActivationArea);
-            areaLabels.Add("FileCopyArea", labelFileCopyArea);
+            foreach (string areaName in new[] { "DbArea", "SecurityUsersArea", "RegistryArea", "ReportArea", "CompanyDataArea", "ActivationArea", "FileCopyArea" })
+            {
+                areaPictures.Add(areaName, (PictureEdit)groupProvisioning.Controls["picture" + areaName]);
+                areaLabels.Add(areaName, (LabelControl)groupProvisioning.Controls["label" + areaName]);
+            }
         }
 
         #region public properties

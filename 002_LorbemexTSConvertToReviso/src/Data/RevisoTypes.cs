@@ -11,8 +11,6 @@ namespace Lorbemex.TS.ComConvertToReviso.Data
     public class AccountingYearType : IAccountingYearType
     {
         public string year { get; set; }
-        public string fromDate { get; set; }
-        public string toDate { get; set; }
     }
 
     public class ProductType : IProductType
@@ -275,25 +273,21 @@ namespace Lorbemex.TS.ComConvertToReviso.Data
 
     public class PaymentType
     {
-        public int paymentTypeNumber { get; set; }
         public string name { get; set; }
     }
 
     public class PaymentTermsType
     {
-        public int paymentTermsNumber { get; set; }
         public string name { get; set; }
     }
 
     public class ProvinceType
     {
-        public int provinceNumber { get; set; }
         public string name { get; set; }
     }
 
     public class ProductGroupType
     {
-        public int productGroupNumber { get; set; }
         public string name { get; set; }
     }
 
