@@ -314,7 +314,9 @@ namespace RevisoStub
             foreach (JsonNode r in requests)
             {
                 int id = Int(r, "voucherId");
-                var draft = draftTypes.Select(t => "vouchers/drafts/" + t).SelectMany(p => List(a, p).Select(v => (p, v))).First(x => Int(x.v, "voucherId") == id);
+                var draft = draftTypes.Select(t => "vouchers/drafts/" + t).SelectMany(p => List(a, p).Select(v => (p, v))).FirstOrDefault(x => Int(x.v, "voucherId") == id);
+                if (draft.v == null)
+                    throw new ApiError(400, "Voucher " + id + " is not a draft.");
                 DateTime date = DateTime.Parse((string)Get(draft.v, "date"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
                 if (!List(a, "accounting-years").Any(y => ((string)Get(y, "year")).StartsWith(date.Year.ToString(CultureInfo.InvariantCulture))))
                     throw new ApiError(400, "Voucher " + id + ": the date " + date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + " is not within an accounting year.");
